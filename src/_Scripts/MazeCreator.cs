@@ -49,7 +49,7 @@ namespace MazeCreator
                 _seed = value;
                 if (value > 0)
                 {
-                    rnd = new System.Random(_seed);
+                    rnd = new Mono.Random(_seed);
                 }
                 else
                 {
