@@ -126,17 +126,19 @@ public class JobTests : SceneTest
 	[Fact]
 	public void CameraFollowsTheBallWithinTheMazeAndTwoFingersPan()
 	{
+		PlayerPrefs.SetString(MazeMainPanel.kLEVELTIMES, string.Join("|", Enumerable.Repeat("10", 16)));
 		Start();
-		Run("press Free Play", "slide 1", "press Start");
+		Run("press Play", "level 17");
 		Func<Vector3> camera = () => Camera.main.transform.position;
-		float halfMaze = 33 * Maze.transform.localScale.x / 2;
-		FlickAlong(PathTo(Maze.currentPosition, exit).Take(40).ToList());
+		float halfMaze = 13 * Maze.transform.localScale.x / 2;
+		FlickAlong(PathTo(Maze.currentPosition, exit).Take(20).ToList());
 		Vector3 ball = Camera.main.WorldToScreenPoint(Maze.mazePlayer.transform.position);
 		Assert.InRange(ball.x, 0, Screen.width);
 		Assert.InRange(ball.y, 0, Screen.height);
 		Assert.InRange(camera().x, -halfMaze, halfMaze);
 		Assert.InRange(camera().z, -halfMaze, halfMaze);
 		Vector3 before = camera();
+		Assert.NotEqual(0f, before.x);
 		float dx = before.x > 0 ? 50 : -50;
 		Run("pan " + dx + " 0");
 		Assert.True(Math.Abs(camera().x - before.x) > 1);
