@@ -232,6 +232,7 @@ public class MainScene
 		var point = new Vector3(drawn.rect.x + drawn.rect.width / 2, Screen.height - drawn.rect.y - drawn.rect.height / 2, 0);
 		Pointer(point, true);
 		Pointer(point, false);
+		Frame();
 		return true;
 	}
 

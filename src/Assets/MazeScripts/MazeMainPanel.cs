@@ -270,6 +270,7 @@ public class MazeMainPanel : MonoBehaviour {
 		if(tutorialSuggestedCount > 5 && onComplete != null) {
 			TutorialPanel.CompletedTutorial = true;
 			onComplete();
+			return;
 		}
 		PlayerPrefs.SetInt(kTUTORIALSUGGESTED,tutorialSuggestedCount);
 		AlertBoxDialog.ShowAlertBox(null,"View Tutorial?","Do you want to play the tutorial level before you start the game?","Yes","Not now",true,tutorialAlertHandler,0);
