@@ -46,7 +46,6 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
 		public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
 		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void SetInt(string key, int value) { Values[key] = value; }
 		public static void SetFloat(string key, float value) { Values[key] = value; }
 		public static void SetString(string key, string value) { Values[key] = value; }
@@ -101,7 +100,6 @@ namespace UnityEngine
 		public Color color = Color.white;
 		readonly Dictionary<int, float> floats = new Dictionary<int, float>();
 		public void SetFloat(int nameID, float value) { floats[nameID] = value; }
-		public float GetFloat(int nameID) { float value; return floats.TryGetValue(nameID, out value) ? value : 0f; }
 	}
 
 	public class Renderer : Component
