@@ -192,15 +192,21 @@ namespace UnityEngine
 		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 	}
 
-	// Stand-in for Unity's Android Java bridge: no Java runs here, so each call is recorded and answers its type's default.
-	public class AndroidJavaObject
+	// Stand-in for Unity's Android Java bridge: no Java runs here, so each call is recorded and answers its type's default;
+	// a Java object field answers a new reference to it, to be disposed as on a device.
+	public class AndroidJavaObject : IDisposable
 	{
 		public static readonly List<string> calls = new List<string>();
 		readonly string className;
 		public AndroidJavaObject(string className) { this.className = className; }
-		public T GetStatic<T>(string fieldName) { calls.Add(className + "." + fieldName); return default(T); }
+		public T GetStatic<T>(string fieldName)
+		{
+			calls.Add(className + "." + fieldName);
+			return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className + "." + fieldName) : default(T);
+		}
 		public void CallStatic(string methodName, params object[] args) { calls.Add(className + "." + methodName); }
 		public T CallStatic<T>(string methodName, params object[] args) { calls.Add(className + "." + methodName); return default(T); }
+		public void Dispose() { calls.Add(className + ".Dispose"); }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject

@@ -176,6 +176,10 @@ public class JobTests : SceneTest
 	{
 		Start();
 		Assert.NotNull(GameObject.Find("_EditAdsPlugin"));
+		PBAdPlugin.CreatePluginCalled(PBAdPlugin.PB_AmazonAds);
+		AmazonAdPlugin amazon = GameObject.Find("_AmazonAdPlugin").GetComponent<AmazonAdPlugin>();
+		amazon.RequestInterstitialAd(false, amazon.interstitialAppID);
+		Assert.False(amazon.isInterstitialReady());
 		Application.platform = RuntimePlatform.Android;
 		AndroidJavaObject.calls.Clear();
 		Start();

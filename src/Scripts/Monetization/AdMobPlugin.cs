@@ -65,6 +65,8 @@ public class AdMobPlugin : PBAdPlugin
 			AndroidJavaClass activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 			AndroidJavaObject actObj = activity.GetStatic<AndroidJavaObject>("currentActivity");
 			pluginClass.CallStatic("initializePlugin", actObj );
+			actObj.Dispose();
+			activity.Dispose();
 		}
 	}
 	

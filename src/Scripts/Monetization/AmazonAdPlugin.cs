@@ -59,6 +59,8 @@ public class AmazonAdPlugin : PBAdPlugin
             AndroidJavaClass activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject actObj = activity.GetStatic<AndroidJavaObject>("currentActivity" );
 			pluginClass.CallStatic("initializePlugin", actObj );
+			actObj.Dispose();
+			activity.Dispose();
         }
     }
 	
@@ -227,11 +229,13 @@ public class AmazonAdPlugin : PBAdPlugin
 	// loads Amazon ad
 	public override void RequestInterstitialAd(bool isTesting, string AdID) 
 	{
-		if (!didCallCreateInterstitial)
+		if (!didCallCreateInterstitial && Application.platform == RuntimePlatform.Android)
 		{
 			AndroidJavaClass activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject actObj = activity.GetStatic<AndroidJavaObject>("currentActivity" );
 			pluginClass.CallStatic("createInterstitialAd" , actObj, AdID);
+			actObj.Dispose();
+			activity.Dispose();
 			didCallCreateInterstitial = true;
 		}
 		

@@ -96,7 +96,7 @@ public class TutorialPanel : MonoBehaviour {
 	}
 	
 	public void tutorialStart() {
-		if(tutorialFlickTextAsset != null) {
+		if((MazeManager.UseTapControlMethod ? tutorialTapTextAsset : tutorialFlickTextAsset) != null) {
 			string[] lines;
 			if(MazeManager.UseTapControlMethod) {
 				lines = tutorialTapTextAsset.text.Split('\n');

@@ -565,7 +565,7 @@ public class MazeManager : MonoBehaviour {
 			}
 			else if (percentX2 > 0)
 			{
-				delta.x = -inMoveSpeed * Mathf.Max(1, (percentX) / 0.125f);
+				delta.x = -inMoveSpeed * Mathf.Max(1, (percentX2) / 0.125f);
 			}
 	
 			float percentZ = (localPosition.y / Screen.height) - 0.4f;
