@@ -916,7 +916,7 @@ public class MazeManager : MonoBehaviour {
                 direction = (delta.y < 0) ? Directions.South : Directions.North;
             }
             currentDirection = direction;
-            AudioManager.PlaySFX(1, 0.5f, 0f);
+            AudioManager.PlaySFX(MazeMainPanel.SFX_FLICKBALL, 0.5f, 0f);
         }
     }
 
@@ -1017,7 +1017,7 @@ public class MazeManager : MonoBehaviour {
                 {
                     if (MazeMainPanel.CurrentGameState() == MazeMainPanel.GameState.MazePlaying)
                     {
-                        AudioManager.PlaySFX(3, 1f, 0f);
+                        AudioManager.PlaySFX(MazeMainPanel.SFX_MAZECOMPLETE, 1f, 0f);
                         MazeMainPanel.SetGameState(MazeMainPanel.GameState.GoalReached);
                         currentDirection = Directions.Stopped;
                         movingDirection = Directions.Stopped;
@@ -1057,7 +1057,7 @@ public class MazeManager : MonoBehaviour {
                 {
                     if (currentDirection != Directions.Stopped && movingDirection != Directions.Stopped)
                     {
-                        AudioManager.PlaySFX(2, 0.5f, 0f);
+                        AudioManager.PlaySFX(MazeMainPanel.SFX_HITWALL, 0.5f, 0f);
                     }
                     currentDirection = Directions.Stopped;
                     movingDirection = Directions.Stopped;
