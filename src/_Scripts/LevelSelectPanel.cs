@@ -14,19 +14,19 @@ public class LevelSelectPanel : MonoBehaviour {
   
     void Start()
     {
-        levelSelectGrid.maxPerLine = 5;
+        levelSelectGrid.maxPerLine = MazeMainPanel.LEVELSPERROW;
         levelSelectScrollViewPanel = levelSelectScrollView.GetComponent<UIPanel>();
       
-        for (int i = 0; i < 20; i++)
+        for (int i = 0; i < MazeMainPanel.LEVELROWS; i++)
         {
 
-            for (int j = 0; j < 5; j++)
+            for (int j = 0; j < MazeMainPanel.LEVELSPERROW; j++)
             {
                 var name = i.ToString("00") + "_" + j.ToString("00");
                 var ob = NGUITools.AddChild(levelSelectGrid.gameObject, levelInfoPrefab);
                 ob.name = name;
                 var info = ob.GetComponent<LevelSelectCell>();
-                info.levelNumber = i * 5 + j;
+                info.levelNumber = i * MazeMainPanel.LEVELSPERROW + j;
                 info.levelName.text = "Level\n" + (info.levelNumber + 1);
                 info.GetComponent<UIDragScrollView>().scrollView = levelSelectScrollView;
                 
