@@ -81,8 +81,8 @@ public class MazeMainPanel : MonoBehaviour {
 		} else {
 			Debug.LogWarning("Instance already exists!");
 		}
-		string spuun = PlayerPrefs.GetString(kLEVELTIMES, "0.0");
-		bestTime = PBInfo.ArrayFromString<float>(spuun,'|',LEVELCOUNT,-1);
+		string savedTimes = PlayerPrefs.GetString(kLEVELTIMES, "0.0");
+		bestTime = PBInfo.ArrayFromString<float>(savedTimes,'|',LEVELCOUNT,-1);
 		shaderCutoffID = -1;
 
 		if(!GameGlobal.firstRun) {
