@@ -78,7 +78,7 @@ namespace MazeCreator
                     throw new ArgumentException("Width must be larger than two for the generator to work");
                 }
                 _width = value;
-                this.displayOffset = new Vector3((float)_width / 2f - 0.5f, this.displayOffset.y, this.displayOffset.z);
+                this.displayOffset = new Vector3(_width / 2f - 0.5f, this.displayOffset.y, this.displayOffset.z);
             }
             get { return _width; }
         }
@@ -97,7 +97,7 @@ namespace MazeCreator
                     throw new ArgumentException("Height must be larger than two for the generator to work");
                 }
                 _height = value;
-                this.displayOffset = new Vector3(this.displayOffset.x, this.displayOffset.y, (float)_height / 2f - 0.5f);
+                this.displayOffset = new Vector3(this.displayOffset.x, this.displayOffset.y, _height / 2f - 0.5f);
             }
             get { return _height; }
 

@@ -12,7 +12,7 @@ public class AdMobPlugin : PBAdPlugin
 	public static void CreatePlugin(GameObject adManagerObject)
 	{
 		GameObject admobGameObject = new GameObject();
-		AdMobPlugin plugin = admobGameObject.AddComponent<AdMobPlugin>() as AdMobPlugin;
+		AdMobPlugin plugin = admobGameObject.AddComponent<AdMobPlugin>();
 		
 		if (adManagerObject != null)
 		{

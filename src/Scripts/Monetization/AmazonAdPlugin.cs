@@ -15,7 +15,7 @@ public class AmazonAdPlugin : PBAdPlugin
     public static void CreatePlugin(GameObject adManagerObject)
     {
         GameObject amazonGameObject = new GameObject();
-        AmazonAdPlugin plugin = amazonGameObject.AddComponent<AmazonAdPlugin>() as AmazonAdPlugin;
+        AmazonAdPlugin plugin = amazonGameObject.AddComponent<AmazonAdPlugin>();
 
         if (adManagerObject != null)
         {
@@ -278,7 +278,6 @@ public class AmazonAdPlugin : PBAdPlugin
 		{
 			return false;
 		}
-		bool show = pluginClass.GetStatic<bool>( "DidShowInterstitial");
-		return show;
+		return pluginClass.GetStatic<bool>( "DidShowInterstitial");
 	}
 }

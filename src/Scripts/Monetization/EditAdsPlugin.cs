@@ -11,7 +11,7 @@ public class EditAdsPlugin : PBAdPlugin
 	public static void CreatePlugin(GameObject adManagerObject)
 	{
 		GameObject editsAdsGameObject = new GameObject();
-		EditAdsPlugin plugin = editsAdsGameObject.AddComponent<EditAdsPlugin>() as EditAdsPlugin;
+		EditAdsPlugin plugin = editsAdsGameObject.AddComponent<EditAdsPlugin>();
 		
 		if (adManagerObject != null)
 		{
