@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Creator = MazeCreator.MazeCreator;
 
-// The rules that the jobs rest on.
+// The rules that play rests on.
 public class RuleTests : SceneTest
 {
 	static Creator Create(int size, int seed)

@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 using State = MazeMainPanel.GameState;
 
-// One test a job of JOBS.md, played through the example's scene.
-public class JobTests : SceneTest
+// What a player does, one test each, played through the example's scene.
+public class PlayTests : SceneTest
 {
 	static readonly Vector2 exit = Vector2.one;
 
