@@ -125,8 +125,7 @@ public class TutorialPanel : MonoBehaviour {
 				}
 				
 				for(int j = 0; j < 2; ++j) { //only take first two parts of tutorail text - middle and lower labels
-					string part = lineParts[j];
-					newLines.Add(part);
+					newLines.Add(lineParts[j]);
 				}
 			}
 			tutorialText = newLines.ToArray();
