@@ -96,14 +96,9 @@ public class TutorialPanel : MonoBehaviour {
 	}
 	
 	public void tutorialStart() {
-		if((MazeManager.UseTapControlMethod ? tutorialTapTextAsset : tutorialFlickTextAsset) != null) {
-			string[] lines;
-			if(MazeManager.UseTapControlMethod) {
-				lines = tutorialTapTextAsset.text.Split('\n');
-			}
-			else {
-				lines = tutorialFlickTextAsset.text.Split('\n');
-			}
+		TextAsset textAsset = MazeManager.UseTapControlMethod ? tutorialTapTextAsset : tutorialFlickTextAsset;
+		if(textAsset != null) {
+			string[] lines = textAsset.text.Split('\n');
 			for (int i = 0; i < lines.Length; i++)			
 			{
 				
